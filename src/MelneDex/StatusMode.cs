@@ -1,0 +1,9 @@
+namespace MelneDex
+{
+	public enum StatusMode
+	{
+		Info,
+		Success,
+		Failed
+	}
+}
