@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Ionic.Zip;
 using ionic.utils.zip;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -88,7 +89,7 @@ namespace MelneDex
             string informationBuffer;
             using (ZipFile zipFile = ZipFile.Read(CbzFilePath))
             {
-                zipFile.Extract(CBZ_INFORMATION_FILE, informationStream);
+                zipFile[CBZ_INFORMATION_FILE].Extract(informationStream);
                 // Extracting leaves the stream positioned at its end, so it is rewound before the
                 // index text is read.
                 informationStream.Seek(0, SeekOrigin.Begin);
@@ -115,7 +116,7 @@ namespace MelneDex
             // callers always get a stream.
             if (bootTagMatch != Match.Empty)
             {
-                zipFile.Extract(bootTagMatch.Groups[1].Value, bootLoaderStream);
+                zipFile[bootTagMatch.Groups[1].Value].Extract(bootLoaderStream);
                 bootLoaderStream.Seek(0, SeekOrigin.Begin);
             }
             return new BufferedStream(bootLoaderStream);
@@ -129,7 +130,7 @@ namespace MelneDex
             Match appTagMatch = crcRegex.Match(buffer);
             if (appTagMatch != Match.Empty)
             {
-                zipFile.Extract(appTagMatch.Groups[1].Value, _stream);
+                zipFile[appTagMatch.Groups[1].Value].Extract(_stream);
                 _stream.Seek(0, SeekOrigin.Begin);
             }
             return new BufferedStream(_stream);
@@ -145,7 +146,7 @@ namespace MelneDex
             Match fileTagMatch = crcRegex.Match(buffer);
             if (fileTagMatch != Match.Empty)
             {
-                zipFile.Extract(fileTagMatch.Groups[1].Value, _stream);
+                zipFile[fileTagMatch.Groups[1].Value].Extract(_stream);
                 _stream.Seek(0, SeekOrigin.Begin);
             }
             else
@@ -154,7 +155,7 @@ namespace MelneDex
                 fileTagMatch = crcRegex.Match(buffer);
                 if (fileTagMatch != Match.Empty)
                 {
-                    zipFile.Extract(fileTagMatch.Groups[1].Value, _stream);
+                    zipFile[fileTagMatch.Groups[1].Value].Extract(_stream);
                     _stream.Seek(0, SeekOrigin.Begin);
                 }
             }
@@ -206,7 +207,7 @@ namespace MelneDex
             string version;
             using (ZipFile zipFile = ZipFile.Read(CbzFilePath))
             {
-                zipFile.Extract(CBZ_INFORMATION_FILE, informationStream);
+                zipFile[CBZ_INFORMATION_FILE].Extract(informationStream);
                 informationStream.Seek(0, SeekOrigin.Begin);
                 informationFileReader = new StreamReader(informationStream);
                 informationBuffer = informationFileReader.ReadToEnd();
@@ -236,7 +237,7 @@ namespace MelneDex
             appString = string.Empty;
             using (ZipFile zipFile = ZipFile.Read(CbzFilePath))
             {
-                zipFile.Extract(CBZ_INFORMATION_FILE, informationStream);
+                zipFile[CBZ_INFORMATION_FILE].Extract(informationStream);
                 informationStream.Seek(0, SeekOrigin.Begin);
                 StreamReader informationFileReader = new StreamReader(informationStream);
                 string informationBuffer = informationFileReader.ReadToEnd();

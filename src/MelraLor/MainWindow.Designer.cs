@@ -2,6 +2,8 @@ using MelraLor.Properties;
 
 using MelneDex;
 
+using Ionic.Zip;
+
 using ionic.utils.zip;
 
 using OWSPALoaderCli;
@@ -877,11 +879,11 @@ namespace MelraLor
         {
             if (this.recoverToolStripMenuItem.Checked)
             {
-                CurrentFlashMode = this.IsCbzFileMode ? FirmwareLoadingModes.RescueCbz : FirmwareLoadingModes.Rescue;
+                CurrentFlashMode = this.IsCbzFileMode ? FirmwareLoadingModes.RescueCbz : FirmwareLoadingModes.RescueBin;
             }
             else
             {
-                CurrentFlashMode = this.IsCbzFileMode ? FirmwareLoadingModes.Normal : FirmwareLoadingModes.Rescue;
+                CurrentFlashMode = this.IsCbzFileMode ? FirmwareLoadingModes.Normal : FirmwareLoadingModes.RescueBin;
             }
 
             this.ManualReboot = !(CurrentFlashMode == FirmwareLoadingModes.Normal);
