@@ -4,8 +4,8 @@
 # stand-in built (dotnet build tests/MelraLor.Tests builds both).
 #   DEVICE_OPTIONS="-out DIR" stubs/start.sh -s -f FW.cbz
 # The script's options go to the loader; DEVICE_OPTIONS to the stand-in. Exits with the loader's code.
-if [ -z "$IN_NAMESPACE" ]; then
-    IN_NAMESPACE=1 exec unshare -n "$0" "$@"
+if [ -z "$IXDEZO_START_IN_NAMESPACE" ]; then
+    IXDEZO_START_IN_NAMESPACE=1 exec unshare -n "$0" "$@"
 fi
 stubs=$(cd "$(dirname "$0")" && pwd)
 root=$(dirname "$stubs")

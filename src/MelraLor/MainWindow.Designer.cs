@@ -284,7 +284,7 @@ namespace MelraLor
 
                 if (ldBla == true || ldFS == true || ldApp == true)
                 {
-                    this.advancedFileModeToolStripMenuItem.Checked = true;
+                    this.advancedFileModeToolStripMenuItem.Checked = this.AdvancedFileMode = true;
                     this.defaultATCommandsToolStripMenuItem.Checked = false;
 
                     this.UpdateGuiForAdvancedFileMode(ldBla, ldFS, ldApp);

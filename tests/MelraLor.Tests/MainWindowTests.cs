@@ -1,6 +1,10 @@
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using MelneDex;
 using Xunit;
@@ -137,6 +141,61 @@ namespace MelraLor.Tests
             }
             finally
             {
+                window.Close();
+            }
+        }
+
+        [Fact]
+        public void AdvancedModeFromTheCommandLineIsTurnedOffByItsMenu()
+        {
+            MainWindow window = Show("-f", Cbz, "-fs");
+            try
+            {
+                CheckedListBox files = Find<CheckedListBox>(window, "checkedListBoxFiles");
+                ToolStripMenuItem settings = (ToolStripMenuItem)Find<MenuStrip>(window, "menuStrip1").Items["settingsToolStripMenuItem"];
+                ToolStripMenuItem advanced = (ToolStripMenuItem)settings.DropDownItems["advancedFileModeToolStripMenuItem"];
+                Assert.True(files.Visible);
+                Assert.Equal(new object[] { "fs.bin (filesystem_bin)" }, files.CheckedItems.Cast<object>());
+
+                advanced.PerformClick();
+
+                Assert.False(files.Visible);
+                Assert.False(advanced.Checked);
+            }
+            finally
+            {
+                window.Close();
+            }
+        }
+
+        [Fact]
+        public void AWrongAtPasswordStopsTheFlash()
+        {
+            TcpListener device = new TcpListener(IPAddress.Loopback, 0);
+            device.Start();
+            string port = ((IPEndPoint)device.LocalEndpoint).Port.ToString();
+            Task refuse = Task.Run(() =>
+            {
+                using (TcpClient client = device.AcceptTcpClient())
+                {
+                    client.GetStream().Read(new byte[64], 0, 64);
+                    client.GetStream().Write(Encoding.ASCII.GetBytes("ERROR\r\n"), 0, 7);
+                }
+            });
+            MainWindow window = Show("-f", Cbz, "-fs", "-u", "wrong", "-h", "127.0.0.1", "-e", "127.0.0.1", "-p", port);
+            try
+            {
+                Find<Button>(window, "buttonLoad").PerformClick();
+
+                Assert.True(refuse.Wait(5000));
+                Assert.Equal("Failed to login, verify AT Password", Status(window).Text);
+                Assert.True(Find<Button>(window, "buttonLoad").Enabled);
+            }
+            finally
+            {
+                BootPServer.RequestStop();
+                WaitFor(() => !BootPServer.Running, 5000);
+                device.Stop();
                 window.Close();
             }
         }
