@@ -128,8 +128,8 @@ namespace MelraLor.Tests
                 Button flash = Find<Button>(window, "buttonLoad");
                 Button abort = Find<Button>(window, "buttonAbort");
                 flash.PerformClick();
-                Assert.True(abort.Visible, "abort visible");
-                Assert.True(WaitFor(() => BootPServer.Running, 5000), "bootp running");
+                Assert.True(abort.Visible);
+                Assert.True(WaitFor(() => BootPServer.Running, 5000));
 
                 abort.PerformClick();
 
@@ -193,6 +193,8 @@ namespace MelraLor.Tests
             }
             finally
             {
+                // The loader goes on to wait for the bootloader all the same; stop that server.
+                WaitFor(() => BootPServer.Running, 2000);
                 BootPServer.RequestStop();
                 WaitFor(() => !BootPServer.Running, 5000);
                 device.Stop();
