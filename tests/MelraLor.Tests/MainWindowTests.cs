@@ -1,9 +1,6 @@
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using MelneDex;
@@ -171,18 +168,8 @@ namespace MelraLor.Tests
         [Fact]
         public void AWrongAtPasswordStopsTheFlash()
         {
-            TcpListener device = new TcpListener(IPAddress.Loopback, 0);
-            device.Start();
-            string port = ((IPEndPoint)device.LocalEndpoint).Port.ToString();
-            Task refuse = Task.Run(() =>
-            {
-                using (TcpClient client = device.AcceptTcpClient())
-                {
-                    client.GetStream().Read(new byte[64], 0, 64);
-                    client.GetStream().Write(Encoding.ASCII.GetBytes("ERROR\r\n"), 0, 7);
-                }
-            });
-            MainWindow window = Show("-f", Cbz, "-fs", "-u", "wrong", "-h", "127.0.0.1", "-e", "127.0.0.1", "-p", port);
+            Task<string> refuse = AnswerOneCommand("ERROR\r\n", out int port);
+            MainWindow window = Show("-f", Cbz, "-fs", "-u", "wrong", "-h", "127.0.0.1", "-e", "127.0.0.1", "-p", port.ToString());
             try
             {
                 Find<Button>(window, "buttonLoad").PerformClick();
@@ -197,7 +184,6 @@ namespace MelraLor.Tests
                 WaitFor(() => BootPServer.Running, 2000);
                 BootPServer.RequestStop();
                 WaitFor(() => !BootPServer.Running, 5000);
-                device.Stop();
                 window.Close();
             }
         }

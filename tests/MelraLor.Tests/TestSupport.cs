@@ -2,6 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Ionic.Zip;
 using OWSPALoaderCli;
@@ -92,6 +96,29 @@ namespace MelraLor.Tests
         public static ToolStripStatusLabel Status(MainWindow window)
         {
             return (ToolStripStatusLabel)Find<StatusStrip>(window, "statusStrip1").Items["toolStripStatusLabel1"];
+        }
+
+        /// <summary>
+        /// A device on 127.0.0.1 that answers the first command of one connection with the reply,
+        /// then stops listening. The task gives the command it read.
+        /// </summary>
+        public static Task<string> AnswerOneCommand(string reply, out int port)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            return Task.Run(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                {
+                    listener.Stop();
+                    byte[] buffer = new byte[64];
+                    int count = client.GetStream().Read(buffer, 0, buffer.Length);
+                    byte[] answer = Encoding.ASCII.GetBytes(reply);
+                    client.GetStream().Write(answer, 0, answer.Length);
+                    return Encoding.ASCII.GetString(buffer, 0, count);
+                }
+            });
         }
 
         public static bool WaitFor(Func<bool> condition, int milliseconds)
