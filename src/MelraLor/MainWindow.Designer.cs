@@ -365,7 +365,10 @@ namespace MelraLor
             {
                 string[] filenames = Settings.Default.FilenameHistoryList.Split(new char[] { ';' });
                 this.comboBoxFileName.Items.AddRange(filenames);
-                this.comboBoxFileName.SelectedIndex = 0;
+                if (this.comboBoxFileName.Text == string.Empty)
+                {
+                    this.comboBoxFileName.SelectedIndex = 0;
+                }
             }
         }
 

@@ -116,6 +116,28 @@ namespace MelraLor.Tests
         }
 
         [Fact]
+        public void AFileGivenWithFOutranksTheSavedHistory()
+        {
+            string bin = Path.Combine(Dir, "history.bin");
+            File.WriteAllBytes(bin, Image(700, 4));
+            Show("-f", bin).Close();
+            Settings.Reload();
+
+            MainWindow next = new MainWindow(new OWSPALoaderCli.Arguments(new[] { "-f", Cbz }));
+            next.Show();
+            try
+            {
+                Assert.Equal(Cbz, Find<ComboBox>(next, "comboBoxFileName").Text);
+                Assert.Equal("Version: 2.1.0\nSize: " + new FileInfo(Cbz).Length + " bytes",
+                    Find<Label>(next, "labelFileInformation").Text);
+            }
+            finally
+            {
+                next.Close();
+            }
+        }
+
+        [Fact]
         public void AbortDuringAFlashEnablesTheUiAgain()
         {
             // Nothing answers on the AT port, so the loader waits for the bootloader's request.
