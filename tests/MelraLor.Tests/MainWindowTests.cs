@@ -97,11 +97,8 @@ namespace MelraLor.Tests
         {
             MainWindow first = Show("-f", Cbz, "-h", "127.0.0.1", "-e", "127.0.0.5", "-p", "8081");
             first.Close();
-            // Read the saved settings back from the disk, as a new start does.
-            Settings.Reload();
 
-            MainWindow next = new MainWindow(new OWSPALoaderCli.Arguments(new string[0]));
-            next.Show();
+            MainWindow next = Reopen();
             try
             {
                 Assert.Equal("127.0.0.1", Find<ComboBox>(next, "comboBoxHostIP").Text);
@@ -121,10 +118,8 @@ namespace MelraLor.Tests
             string bin = Path.Combine(Dir, "history.bin");
             File.WriteAllBytes(bin, Image(700, 4));
             Show("-f", bin).Close();
-            Settings.Reload();
 
-            MainWindow next = new MainWindow(new OWSPALoaderCli.Arguments(new[] { "-f", Cbz }));
-            next.Show();
+            MainWindow next = Reopen("-f", Cbz);
             try
             {
                 Assert.Equal(Cbz, Find<ComboBox>(next, "comboBoxFileName").Text);

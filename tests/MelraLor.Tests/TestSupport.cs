@@ -82,6 +82,13 @@ namespace MelraLor.Tests
             }
 
             Settings.Save();
+            return Reopen(args);
+        }
+
+        /// <summary>Reads the saved settings back from the disk and shows a new window, as a new start does.</summary>
+        public static MainWindow Reopen(params string[] args)
+        {
+            Settings.Reload();
             MainWindow window = new MainWindow(new Arguments(args));
             window.Show();
             Application.DoEvents();
