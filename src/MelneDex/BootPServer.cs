@@ -84,8 +84,8 @@ namespace MelneDex
 				return;
 
 				FileName = (String)fileName;
-				server.BeginReceive(ReceiveCallback, udpState);
 				Running = true;
+				server.BeginReceive(ReceiveCallback, udpState);
 		}
 
 		public static void SetBLLimit(int lowerLimit, int higherLimit)
@@ -151,8 +151,10 @@ namespace MelneDex
                             }
 						}
 					}
-					catch
+					catch (Exception err)
 					{
+						if (!_shouldStop)
+							OnBootPStatus(new BootPStatusEventArgs(StatusMode.Failed, err.Message));
 					}
 
 					if (_shouldStop)
@@ -171,6 +173,8 @@ namespace MelneDex
 		private void HandleBootpRequest(Byte[] data, IPEndPoint endpoint)
 		{
             int bLNumber = 0;
+            int lowLimit = blLowLimit;
+            int highLimit = blHighLimit;
             char[] separator = new char[1];
             String data1 = Encoding.ASCII.GetString(data, 44, 64);
 			try
@@ -180,11 +184,11 @@ namespace MelneDex
         	}
 			catch
 			{
-				blLowLimit = 0;
-				blHighLimit = 100000;
+				lowLimit = 0;
+				highLimit = 1000000;
 			}
 
-			if (data1.IndexOf("stellaris") > -1 && bLNumber >= blLowLimit && bLNumber <= blHighLimit)
+			if (data1.IndexOf("stellaris") > -1 && bLNumber >= lowLimit && bLNumber <= highLimit)
 			{
 				clientTransID[0] = data[4];
 				clientTransID[1] = data[5];
@@ -205,7 +209,7 @@ namespace MelneDex
 			}
 			else if (data1.IndexOf("stellaris") > -1)
 			{
-				if (bLNumber < blLowLimit || bLNumber > blHighLimit)
+				if (bLNumber < lowLimit || bLNumber > highLimit)
 				{
 					OnBootPStatus(new BootPStatusEventArgs(StatusMode.Failed, "Warning! Incompatible firmware version"));
 				}
@@ -288,7 +292,7 @@ namespace MelneDex
 
 			//Bootfile Name
 			byte[] fileNameBytes = Encoding.ASCII.GetBytes(FileName);
-			for (int i = 0; i < fileNameBytes.Length; ++i)
+			for (int i = 0; i < fileNameBytes.Length && i < 128; ++i)
 			{
 				data[108 + i] = fileNameBytes[i];
 			}

@@ -282,8 +282,8 @@ namespace MelneDex
         /// Reads BootLoaderStream from its current position, one byte per char. Returns the text
         /// between "stellaris" plus one separator character and the next " [". For example,
         /// "xstellaris 1.2 [" gives u = 1 and v = 14, so the substring starts at 11 with length 3:
-        /// "1.2". A marker counts only if it appears after the first byte; otherwise the result is
-        /// empty.
+        /// "1.2". A marker counts only if it appears after the first byte and a " [" follows it;
+        /// otherwise the result is empty.
         /// </summary>
         public string GetBootVersion()
         {
@@ -297,7 +297,10 @@ namespace MelneDex
             if (u > 0)
             {
                 int v = content.IndexOf(" [", u);
-                version = content.Substring(u + "stellaris".Length + 1, v - u - "stellaris".Length - 1);
+                if (v > u + "stellaris".Length)
+                {
+                    version = content.Substring(u + "stellaris".Length + 1, v - u - "stellaris".Length - 1);
+                }
             }
 
             return version;

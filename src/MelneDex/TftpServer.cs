@@ -56,8 +56,8 @@ namespace MelneDex
 				return;
 
 			Initialize();
-			receiveHandle = server.BeginReceive(ReceiveCallback, udpState);
 			Running = true;
+			receiveHandle = server.BeginReceive(ReceiveCallback, udpState);
 		}
 
 		public static void RequestStop()
@@ -65,6 +65,7 @@ namespace MelneDex
 			lock (locker)
 			{
 				_shouldStop = true;
+				resendTimer.Stop();
 				server.Close();
 			}
 		}
@@ -83,7 +84,9 @@ namespace MelneDex
 
 			resendTimer.Enabled = false;
 			resendTimer.AutoReset = true;
-			resendTimer.Elapsed += new ElapsedEventHandler(resendTimer_Elapsed);
+			resendTimer.Elapsed -= resendHandler;
+			resendHandler = new ElapsedEventHandler(resendTimer_Elapsed);
+			resendTimer.Elapsed += resendHandler;
 		}
 
 		#endregion
@@ -110,6 +113,7 @@ namespace MelneDex
 		private int lastBlockLength;
 
 		private static Timer resendTimer = new Timer(1000);
+		private static ElapsedEventHandler resendHandler;
 		private static int resendCounter = 0;
 		private static TftpDatagram datagram = new TftpDatagram();
 		private static volatile bool _shouldStop;
@@ -136,19 +140,26 @@ namespace MelneDex
 
 		private void resendTimer_Elapsed(object sender, ElapsedEventArgs e)
 		{
-			resendTimer.Stop();
-			if (resendCounter < MAX_PACKET_RESEND_RETRIES)
+			lock (locker)
 			{
-				ReSendStream(datagram);
-				resendCounter++;
-			}
-			else
-			{
-				resendCounter = 0;
-				binaryReader.Close();
-				currentReadStream.Close();
-				currentReadStream = null;
-				OnTftpDownloadComplete(new TftpDownloadStatusEventArgs(StatusMode.Failed, string.Format("Download failed!")));
+				resendTimer.Stop();
+				if (currentReadStream == null)
+				{
+					return;
+				}
+				if (resendCounter < MAX_PACKET_RESEND_RETRIES)
+				{
+					ReSendStream(datagram);
+					resendCounter++;
+				}
+				else
+				{
+					resendCounter = 0;
+					binaryReader.Close();
+					currentReadStream.Close();
+					currentReadStream = null;
+					OnTftpDownloadComplete(new TftpDownloadStatusEventArgs(StatusMode.Failed, string.Format("Download failed!")));
+				}
 			}
 		}
 
@@ -169,7 +180,7 @@ namespace MelneDex
 						if (!_shouldStop)
 						{
 							Opcodes opCode = (Opcodes)((receivedBytes[0] * 256) + (receivedBytes[1]));
-							int packetField = (short)((receivedBytes[2] * 256) + (receivedBytes[3]));
+							int packetField = (receivedBytes[2] * 256) + (receivedBytes[3]);
 
 							switch (opCode)
 							{
@@ -177,7 +188,7 @@ namespace MelneDex
 									HandleReadrequest(receivedBytes, packetIpEndPoint);
 									break;
 								case Opcodes.TftpAck:
-									if (packetField == currentBlock)
+									if (packetField == (currentBlock & 0xFFFF))
 									{
 										currentBlock++;
 										HandleAckResponse(packetIpEndPoint);
@@ -207,6 +218,12 @@ namespace MelneDex
 					{
 						server.Close();
 						Running = false;
+						if (currentReadStream != null)
+						{
+							binaryReader.Close();
+							currentReadStream.Close();
+							currentReadStream = null;
+						}
 					}
 				}
 			}

@@ -38,6 +38,10 @@ namespace MelraLor.Tests
                 IPEndPoint from = null;
                 try
                 {
+                    // A bootloader whose version can't be read is answered, and the limits stay for the next ones.
+                    device.Send(BootRequest('x'), 300, new IPEndPoint(IPAddress.Loopback, 67));
+                    Assert.Equal(2, device.Receive(ref from)[0]);
+
                     device.Send(BootRequest('1'), 300, new IPEndPoint(IPAddress.Loopback, 67));
                     Assert.Throws<SocketException>(() => device.Receive(ref from));
                     Assert.Equal(new[] { "Warning! Incompatible firmware version" }, status);
@@ -59,11 +63,12 @@ namespace MelraLor.Tests
         }
 
         [Fact]
-        public void TftpEndsAFullLastBlockWithAnEmptyOneAndRefusesUnknownFiles()
+        public void TftpEndsAFullLastBlockWithAnEmptyOneCountsPastBlock32767AndRefusesUnknownFiles()
         {
             byte[] image = Image(2 * 512, 8);
             TftpServer server = new TftpServer();
-            server.GetgFileStream = (name, mode) => name == "fs.bin" ? new MemoryStream(image) : null;
+            server.GetgFileStream = (name, mode) => name == "fs.bin" ? new MemoryStream(image)
+                : name == "big.bin" ? new MemoryStream(new byte[32768 * 512 + 1]) : null;
             ConcurrentQueue<string> status = new ConcurrentQueue<string>();
             server.TftpDownloadStatus += (sender, args) => status.Enqueue(args.statusMsg);
             server.TftpDownloadComplete += (sender, args) => status.Enqueue(args.status.ToString());
@@ -92,6 +97,16 @@ namespace MelraLor.Tests
                     Assert.Equal(new[] { 512, 512, 0 }, lengths);
                     Assert.Equal(image, received.ToArray());
                     Assert.True(WaitFor(() => status.Contains("Success"), 2000));
+
+                    device.Send(Encoding.ASCII.GetBytes("\0\u0001big.bin\0octet\0"), 15, new IPEndPoint(IPAddress.Loopback, 69));
+                    byte[] last = null;
+                    for (int block = 1; block <= 32769; block++)
+                    {
+                        last = device.Receive(ref from);
+                        device.Send(new byte[] { 0, 4, last[2], last[3] }, 4, from);
+                    }
+
+                    Assert.Equal(new byte[] { 0, 3, 0x80, 0x01, 0 }, last);
                 }
                 finally
                 {
