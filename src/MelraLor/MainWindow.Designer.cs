@@ -294,6 +294,11 @@ namespace MelraLor
                 if (this.args["r"] != null)
                 {
                     this.advancedFileModeToolStripMenuItem.Checked = true;
+                    if (this.IsCbzFileMode && !this.AdvancedFileMode)
+                    {
+                        this.ToggleAdvancedFileMode();
+                    }
+
                     this.defaultATCommandsToolStripMenuItem.Checked = false;
                     this.recoverToolStripMenuItem.Checked = true;
                 }
@@ -904,6 +909,10 @@ namespace MelraLor
             this.TftpDownloadStatus(
                 this,
                 new TftpDownloadStatusEventArgs(StatusMode.Info, "Aborted!"));
+            if (this.args["s"] != null)
+            {
+                Environment.Exit(EXIT_CODE_FLASH_FAILED);
+            }
         }
 
         private void comboBoxHostIP_SelectedIndexChanged(object sender, EventArgs e)
@@ -1140,7 +1149,7 @@ namespace MelraLor
                         pInfo.Arguments = "-d " + ixdezoAddress;
                         pInfo.CreateNoWindow = true;
                         pInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                        _ = Process.Start(pInfo);
+                        Process.Start(pInfo)?.Dispose();
                     }
 
                     if (prev != FirmwareLoadStates.Idle)
@@ -1331,7 +1340,12 @@ namespace MelraLor
                         {
                             if (this.ixdezo.SendAtCommand("AT*AMLI=" + this.textBoxATPasswd.Text + "\r", false))
                             {
-                                this.ixdezo.SendAtCommand(GetAtCommand());
+                                if (!this.ixdezo.SendAtCommand(GetAtCommand()))
+                                {
+                                    this.Abort();
+                                    this.toolStripStatusLabel1.Text = s1;
+                                    return;
+                                }
                             }
                             else
                             {
@@ -1339,12 +1353,14 @@ namespace MelraLor
                                 this.toolStripStatusLabel1.Text = s2;
                                 this.textBoxATPasswd.Focus();
                                 this.textBoxATPasswd.SelectAll();
+                                return;
                             }
                         }
                         else if (!this.ixdezo.SendAtCommand(GetAtCommand()))
                         {
                             this.Abort();
                             this.toolStripStatusLabel1.Text = s1;
+                            return;
                         }
                     }
                     else

@@ -61,6 +61,26 @@ namespace MelraLor.Tests
         }
 
         [Fact]
+        public void RecoverModeFlashesAPackageToADeviceRestartedByHand()
+        {
+            string dir = NewFolder();
+            string received = Path.Combine(dir, "received");
+
+            Assert.Equal(1, Flash("-rescue -out " + received, "-s", "-r", "-f", Package(dir)));
+            Assert.Equal(FileSystem, File.ReadAllBytes(Path.Combine(received, "fs.bin")));
+            Assert.Equal(App, File.ReadAllBytes(Path.Combine(received, "app.bin")));
+        }
+
+        [Fact]
+        public void AWrongAtPasswordEndsASilentFlashAsFailed()
+        {
+            string dir = NewFolder();
+
+            // Mono ends with -2 as 254.
+            Assert.Equal(254, Flash("-password secret", "-s", "-fs", "-u", "wrong", "-f", Package(dir)));
+        }
+
+        [Fact]
         public void RescueModeServesABinToTheBootloader()
         {
             string dir = NewFolder();

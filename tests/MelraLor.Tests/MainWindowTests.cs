@@ -194,13 +194,17 @@ namespace MelraLor.Tests
                 Assert.True(refuse.Wait(5000));
                 Assert.Equal("Failed to login, verify AT Password", Status(window).Text);
                 Assert.True(Find<Button>(window, "buttonLoad").Enabled);
+                Assert.False(WaitFor(() => BootPServer.Running, 1000));
             }
             finally
             {
-                // The loader goes on to wait for the bootloader all the same; stop that server.
-                WaitFor(() => BootPServer.Running, 2000);
-                BootPServer.RequestStop();
-                WaitFor(() => !BootPServer.Running, 5000);
+                // A bootloader server left waiting would hold its port for the next tests.
+                if (BootPServer.Running)
+                {
+                    BootPServer.RequestStop();
+                    WaitFor(() => !BootPServer.Running, 5000);
+                }
+
                 window.Close();
             }
         }
