@@ -119,7 +119,7 @@ namespace MelneDex
 		private static volatile bool _shouldStop;
 
 		public delegate Stream GetFileStreamDelegate(string filename, string mode);
-		public GetFileStreamDelegate GetgFileStream;
+		public GetFileStreamDelegate GetFileStream;
 
 		public static bool Initialized
 		{
@@ -174,8 +174,6 @@ namespace MelneDex
 						UdpClient server = ((UdpState)(ar.AsyncState)).server;
 						IPEndPoint packetIpEndPoint = ((UdpState)(ar.AsyncState)).ipEndPoint;
 						Byte[] receivedBytes = server.EndReceive(ar, ref packetIpEndPoint);
-
-						String data = Encoding.ASCII.GetString(receivedBytes);
 
 						if (!_shouldStop)
 						{
@@ -238,7 +236,7 @@ namespace MelneDex
 
 			String requestMode = fileAndMode[1].ToLower();
 
-			Stream stream = GetgFileStream(fileToBeDownloaded,requestMode);
+			Stream stream = GetFileStream(fileToBeDownloaded,requestMode);
 			
 			if (stream != null)
 			{
@@ -302,7 +300,7 @@ namespace MelneDex
 
 			byte[] dataToBeSent = new byte[4 + 512];
 			dataToBeSent[0] = 0;
-			dataToBeSent[1] = (int) Opcodes.TftpData;
+			dataToBeSent[1] = (byte)Opcodes.TftpData;
 			dataToBeSent[2] = (byte)((blockNumber & 0xFF00) / 256);
 			dataToBeSent[3] = (byte)(blockNumber & 0xFF);
 
@@ -313,16 +311,15 @@ namespace MelneDex
 			datagram.length = lastBlockLength;
 			datagram.ipEndPoint = endpoint;
 
-			TftpDownloadingEventArgs targ = new TftpDownloadingEventArgs(position);
-			OnTftpDownloading(targ);
+			OnTftpDownloading(new TftpDownloadingEventArgs(position));
 
-			int sendLength = server.Send(dataToBeSent, lastBlockLength, endpoint);
+			server.Send(dataToBeSent, lastBlockLength, endpoint);
 			resendTimer.Start();
 		}
 
 		private static void ReSendStream(TftpDatagram datagram)
 		{
-			int sendLength = server.Send(datagram.buffer, datagram.length, datagram.ipEndPoint);
+			server.Send(datagram.buffer, datagram.length, datagram.ipEndPoint);
 			resendTimer.Start();
 		}
 

@@ -441,7 +441,7 @@ namespace MelraLor
         private void InitializeTftpserver()
         {
             this.tftpServer = new TftpServer();
-            this.tftpServer.GetgFileStream = this.FileHandler;
+            this.tftpServer.GetFileStream = this.FileHandler;
             this.tftpServer.TftpDownloadStart += this.TftpDownloadStart;
             this.tftpServer.TftpDownloadStop += this.TftpDownloadStop;
             this.tftpServer.TftpDownloading += this.TftpDownloading;

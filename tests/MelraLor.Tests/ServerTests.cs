@@ -67,7 +67,7 @@ namespace MelraLor.Tests
         {
             byte[] image = Image(2 * 512, 8);
             TftpServer server = new TftpServer();
-            server.GetgFileStream = (name, mode) => name == "fs.bin" ? new MemoryStream(image)
+            server.GetFileStream = (name, mode) => name == "fs.bin" ? new MemoryStream(image)
                 : name == "big.bin" ? new MemoryStream(new byte[32768 * 512 + 1]) : null;
             ConcurrentQueue<string> status = new ConcurrentQueue<string>();
             server.TftpDownloadStatus += (sender, args) => status.Enqueue(args.statusMsg);
