@@ -136,8 +136,6 @@ namespace MelneDex
 						IPEndPoint packetIpEndPoint = ((UdpState)(ar.AsyncState)).ipEndPoint;
 						Byte[] receivedBytes = server.EndReceive(ar, ref packetIpEndPoint);
 
-						String data = Encoding.ASCII.GetString(receivedBytes);
-
 						if (!_shouldStop)
 						{
 							Opcodes opCode = (Opcodes)(receivedBytes[0]);
@@ -176,11 +174,11 @@ namespace MelneDex
             int lowLimit = blLowLimit;
             int highLimit = blHighLimit;
             char[] separator = new char[1];
-            String data1 = Encoding.ASCII.GetString(data, 44, 64);
+            String serverHostName = Encoding.ASCII.GetString(data, 44, 64);
 			try
             {
-                String[] dStr = data1.Split(separator);
-                bLNumber = int.Parse(dStr[1].Substring(0, 1));
+                String[] hostNameParts = serverHostName.Split(separator);
+                bLNumber = int.Parse(hostNameParts[1].Substring(0, 1));
         	}
 			catch
 			{
@@ -188,7 +186,7 @@ namespace MelneDex
 				highLimit = 1000000;
 			}
 
-			if (data1.IndexOf("stellaris") > -1 && bLNumber >= lowLimit && bLNumber <= highLimit)
+			if (serverHostName.IndexOf("stellaris") > -1 && bLNumber >= lowLimit && bLNumber <= highLimit)
 			{
 				clientTransID[0] = data[4];
 				clientTransID[1] = data[5];
@@ -207,7 +205,7 @@ namespace MelneDex
 
 				SendBootpReply();
 			}
-			else if (data1.IndexOf("stellaris") > -1)
+			else if (serverHostName.IndexOf("stellaris") > -1)
 			{
 				if (bLNumber < lowLimit || bLNumber > highLimit)
 				{
@@ -298,7 +296,7 @@ namespace MelneDex
 			}
 
 			IPEndPoint endPoint = new IPEndPoint(IPAddress.Broadcast, CLIENT_PORT);
-			int sendlen = server.Send(data, 300, endPoint);
+			server.Send(data, 300, endPoint);
 		}
 
 		public string ConvertToHex(string asciiString)
@@ -307,7 +305,7 @@ namespace MelneDex
 			foreach (char c in asciiString)
 			{
 				int tmp = c;
-				hex += String.Format("{0:x2}", (uint)System.Convert.ToUInt32(tmp.ToString()));
+				hex += String.Format("{0:x2}", Convert.ToUInt32(tmp.ToString()));
 			}
 			return hex;
 		}
