@@ -110,8 +110,8 @@ namespace MelneDex
             // 9k should be enough buffer
             MemoryStream bootLoaderStream = new MemoryStream(9 * 1000);
 
-            Regex crcRegex = new Regex(BOOTLOADER_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
-            Match bootTagMatch = crcRegex.Match(buffer);
+            Regex tagRegex = new Regex(BOOTLOADER_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
+            Match bootTagMatch = tagRegex.Match(buffer);
             // If the bootloader tag is missing, an empty stream is returned instead of null, so
             // callers always get a stream.
             if (bootTagMatch != Match.Empty)
@@ -126,8 +126,8 @@ namespace MelneDex
         {
             MemoryStream _stream = new MemoryStream(122880); // 120k should be enough buffer
 
-            Regex crcRegex = new Regex(APPLICATION_BIN_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
-            Match appTagMatch = crcRegex.Match(buffer);
+            Regex tagRegex = new Regex(APPLICATION_BIN_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
+            Match appTagMatch = tagRegex.Match(buffer);
             if (appTagMatch != Match.Empty)
             {
                 zipFile[appTagMatch.Groups[1].Value].Extract(_stream);
@@ -142,8 +142,8 @@ namespace MelneDex
 
             // A bgwfirmware entry takes precedence. The filesystem_bin entry is read only when
             // bgwfirmware is absent, and either one fills FileSystemStream.
-            Regex crcRegex = new Regex(BGW_FIRMWARE_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
-            Match fileTagMatch = crcRegex.Match(buffer);
+            Regex tagRegex = new Regex(BGW_FIRMWARE_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
+            Match fileTagMatch = tagRegex.Match(buffer);
             if (fileTagMatch != Match.Empty)
             {
                 zipFile[fileTagMatch.Groups[1].Value].Extract(_stream);
@@ -151,8 +151,8 @@ namespace MelneDex
             }
             else
             {
-                crcRegex = new Regex(FILESYSTEM_BIN_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
-                fileTagMatch = crcRegex.Match(buffer);
+                tagRegex = new Regex(FILESYSTEM_BIN_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
+                fileTagMatch = tagRegex.Match(buffer);
                 if (fileTagMatch != Match.Empty)
                 {
                     zipFile[fileTagMatch.Groups[1].Value].Extract(_stream);
@@ -169,24 +169,24 @@ namespace MelneDex
             // callers look up one key for either tag.
             Dictionary<string, string> list = new Dictionary<string, string>();
 
-            Regex crcRegex = new Regex(BOOTLOADER_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
-            Match match = crcRegex.Match(buffer);
+            Regex tagRegex = new Regex(BOOTLOADER_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
+            Match match = tagRegex.Match(buffer);
             list.Add(CBZ_BOOTLOADER_TAG, match.Groups[1].Value);
 
-            crcRegex = new Regex(APPLICATION_BIN_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
-            match = crcRegex.Match(buffer);
+            tagRegex = new Regex(APPLICATION_BIN_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
+            match = tagRegex.Match(buffer);
             list.Add(CBZ_APPLICATION_BIN_TAG, match.Groups[1].Value);
 
-            crcRegex = new Regex(BGW_FIRMWARE_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
-            match = crcRegex.Match(buffer);
+            tagRegex = new Regex(BGW_FIRMWARE_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
+            match = tagRegex.Match(buffer);
             if (match != Match.Empty)
             {
                 list.Add(CBZ_FILESYSTEM_BIN_TAG, match.Groups[1].Value);
             }
             else
             {
-                crcRegex = new Regex(FILESYSTEM_BIN_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
-                match = crcRegex.Match(buffer);
+                tagRegex = new Regex(FILESYSTEM_BIN_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
+                match = tagRegex.Match(buffer);
                 list.Add(CBZ_FILESYSTEM_BIN_TAG, match.Groups[1].Value);
             }
  
@@ -202,7 +202,7 @@ namespace MelneDex
             MemoryStream informationStream = new MemoryStream(500);
             StreamReader informationFileReader;
             string informationBuffer;
-            Regex crcRegex;
+            Regex tagRegex;
             Match match;
             string version;
             using (ZipFile zipFile = ZipFile.Read(CbzFilePath))
@@ -212,8 +212,8 @@ namespace MelneDex
                 informationFileReader = new StreamReader(informationStream);
                 informationBuffer = informationFileReader.ReadToEnd();
 
-                crcRegex = new Regex(VERSION_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
-                match = crcRegex.Match(informationBuffer);
+                tagRegex = new Regex(VERSION_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
+                match = tagRegex.Match(informationBuffer);
                 version = match.Groups[1].Value;
                 zipFile.Dispose();
             }
@@ -242,8 +242,8 @@ namespace MelneDex
                 StreamReader informationFileReader = new StreamReader(informationStream);
                 string informationBuffer = informationFileReader.ReadToEnd();
 
-                Regex crcRegex = new Regex(BOOTLOADER_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
-                Match match = crcRegex.Match(informationBuffer);
+                Regex tagRegex = new Regex(BOOTLOADER_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
+                Match match = tagRegex.Match(informationBuffer);
                 if (match.Success)
                 {
                     bootString = match.Groups[0].Value;
@@ -253,12 +253,12 @@ namespace MelneDex
                     boot = match.Groups[1].Value;
                 }
 
-                crcRegex = new Regex(BGW_FIRMWARE_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
-                match = crcRegex.Match(informationBuffer);
+                tagRegex = new Regex(BGW_FIRMWARE_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
+                match = tagRegex.Match(informationBuffer);
                 if (!match.Success)
                 {
-                    crcRegex = new Regex(FILESYSTEM_BIN_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
-                    match = crcRegex.Match(informationBuffer);
+                    tagRegex = new Regex(FILESYSTEM_BIN_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
+                    match = tagRegex.Match(informationBuffer);
                 }
                 if (match.Success)
                 {
@@ -267,8 +267,8 @@ namespace MelneDex
                     firm = match.Groups[1].Value;
                 }
 
-                crcRegex = new Regex(APPLICATION_BIN_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
-                match = crcRegex.Match(informationBuffer);
+                tagRegex = new Regex(APPLICATION_BIN_TAG_REGEXP, RegexOptions.Multiline | RegexOptions.Compiled);
+                match = tagRegex.Match(informationBuffer);
                 if (match.Success)
                 {
                     appString = match.Groups[0].Value;
