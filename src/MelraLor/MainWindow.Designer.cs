@@ -84,7 +84,7 @@ namespace MelraLor
         private System.Windows.Forms.TextBox textBoxIxdezoPort;
         private System.Windows.Forms.Label labelHostIpAddress;
         private System.Windows.Forms.ComboBox comboBoxHostIP;
-        private System.Windows.Forms.Label labelTmpIp;
+        private System.Windows.Forms.Label labelIxdezoPort;
         private System.Windows.Forms.ToolStripMenuItem settingsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem advancedFileModeToolStripMenuItem;
         private System.Windows.Forms.CheckedListBox checkedListBoxFiles;
@@ -264,12 +264,12 @@ namespace MelraLor
                 this.StartTftpServer();
 
                 // Check for advanced load and files to load on command line
-                bool ldBla = false;
+                bool ldBoot = false;
                 bool ldFS = false;
                 bool ldApp = false;
                 if (this.args["b"] != null)
                 {
-                    ldBla = true;
+                    ldBoot = true;
                 }
 
                 if (this.args["fs"] != null)
@@ -282,12 +282,12 @@ namespace MelraLor
                     ldApp = true;
                 }
 
-                if (ldBla == true || ldFS == true || ldApp == true)
+                if (ldBoot == true || ldFS == true || ldApp == true)
                 {
                     this.advancedFileModeToolStripMenuItem.Checked = this.AdvancedFileMode = true;
                     this.defaultATCommandsToolStripMenuItem.Checked = false;
 
-                    this.UpdateGuiForAdvancedFileMode(ldBla, ldFS, ldApp);
+                    this.UpdateGuiForAdvancedFileMode(ldBoot, ldFS, ldApp);
                 }
 
                 // Check for recovery mode on command line
@@ -997,28 +997,28 @@ namespace MelraLor
             this.groupBoxFileSelect.Height += this.checkedListBoxFiles.Height - this.comboBoxFileName.Height;
             this.labelFileInformation.Top += this.checkedListBoxFiles.Height - this.comboBoxFileName.Height;
             this.textBoxIxdezoPort.Visible = true;
-            labelTmpIp.Visible = true;
+            labelIxdezoPort.Visible = true;
             this.textBoxATPasswd.Visible = true;
             this.labelATPasswd.Visible = true;
 
             // Update the listbox so user can deselect files for flashing
             this.checkedListBoxFiles.Items.Clear();
 
-            this.cbzFile.GetContent(out this.bootString, out string version1, out this.firmString, out string version2, out this.appString, out string version3);
+            this.cbzFile.GetContent(out this.bootString, out string bootFile, out this.firmString, out string firmFile, out this.appString, out string appFile);
             this.checkedListBoxFiles.Items.Clear();
-            if (version1 != "")
+            if (bootFile != "")
             {
-                this.checkedListBoxFiles.Items.Add(version1 + " (" + this.bootString + ")");
+                this.checkedListBoxFiles.Items.Add(bootFile + " (" + this.bootString + ")");
                 this.checkedListBoxFiles.SetItemChecked(this.checkedListBoxFiles.Items.Count - 1, useBoot);
             }
-            if (version2 != "")
+            if (firmFile != "")
             {
-                this.checkedListBoxFiles.Items.Add(version2 + " (" + this.firmString + ")");
+                this.checkedListBoxFiles.Items.Add(firmFile + " (" + this.firmString + ")");
                 this.checkedListBoxFiles.SetItemChecked(this.checkedListBoxFiles.Items.Count - 1, useFilesystem);
             }
-            if (version3 != "")
+            if (appFile != "")
             {
-                this.checkedListBoxFiles.Items.Add(version3 + " (" + this.appString + ")");
+                this.checkedListBoxFiles.Items.Add(appFile + " (" + this.appString + ")");
                 this.checkedListBoxFiles.SetItemChecked(this.checkedListBoxFiles.Items.Count - 1, useApp);
             }
         }
@@ -1034,7 +1034,7 @@ namespace MelraLor
             this.groupBoxFileSelect.Height -= this.checkedListBoxFiles.Height - this.comboBoxFileName.Height;
             this.labelFileInformation.Top -= this.checkedListBoxFiles.Height - this.comboBoxFileName.Height; ;
             this.textBoxIxdezoPort.Visible = false;
-            labelTmpIp.Visible = false;
+            labelIxdezoPort.Visible = false;
             this.textBoxATPasswd.Visible = false;
             this.labelATPasswd.Visible = false;
         }
@@ -1297,8 +1297,8 @@ namespace MelraLor
 
         private void LoadFirmware()
         {
-            string s1 = "Failed, try Advanced or Recover Flash Mode!";
-            string s2 = "Failed to login, verify AT Password";
+            string updateFailedMessage = "Failed, try Advanced or Recover Flash Mode!";
+            string loginFailedMessage = "Failed to login, verify AT Password";
             try
             {
                 this.buttonAbort.Enabled = true;
@@ -1343,14 +1343,14 @@ namespace MelraLor
                                 if (!this.ixdezo.SendAtCommand(GetAtCommand()))
                                 {
                                     this.Abort();
-                                    this.toolStripStatusLabel1.Text = s1;
+                                    this.toolStripStatusLabel1.Text = updateFailedMessage;
                                     return;
                                 }
                             }
                             else
                             {
                                 this.Abort();
-                                this.toolStripStatusLabel1.Text = s2;
+                                this.toolStripStatusLabel1.Text = loginFailedMessage;
                                 this.textBoxATPasswd.Focus();
                                 this.textBoxATPasswd.SelectAll();
                                 return;
@@ -1359,7 +1359,7 @@ namespace MelraLor
                         else if (!this.ixdezo.SendAtCommand(GetAtCommand()))
                         {
                             this.Abort();
-                            this.toolStripStatusLabel1.Text = s1;
+                            this.toolStripStatusLabel1.Text = updateFailedMessage;
                             return;
                         }
                     }
@@ -1416,7 +1416,7 @@ namespace MelraLor
             this.groupBoxSerialSettings = new System.Windows.Forms.GroupBox();
             this.textBoxATPasswd = new System.Windows.Forms.TextBox();
             this.labelATPasswd = new System.Windows.Forms.Label();
-            this.labelTmpIp = new System.Windows.Forms.Label();
+            this.labelIxdezoPort = new System.Windows.Forms.Label();
             this.comboBoxHostIP = new System.Windows.Forms.ComboBox();
             this.labelHostIpAddress = new System.Windows.Forms.Label();
             this.textBoxIxdezoPort = new System.Windows.Forms.TextBox();
@@ -1521,7 +1521,7 @@ namespace MelraLor
             //
             this.groupBoxSerialSettings.Controls.Add(this.textBoxATPasswd);
             this.groupBoxSerialSettings.Controls.Add(this.labelATPasswd);
-            this.groupBoxSerialSettings.Controls.Add(this.labelTmpIp);
+            this.groupBoxSerialSettings.Controls.Add(this.labelIxdezoPort);
             this.groupBoxSerialSettings.Controls.Add(this.comboBoxHostIP);
             this.groupBoxSerialSettings.Controls.Add(this.labelHostIpAddress);
             this.groupBoxSerialSettings.Controls.Add(this.textBoxIxdezoPort);
@@ -1554,15 +1554,15 @@ namespace MelraLor
             this.labelATPasswd.Visible = false;
             this.labelATPasswd.Click += new System.EventHandler(this.label1_Click);
             //
-            // labelTmpIp
+            // labelIxdezoPort
             //
-            this.labelTmpIp.AutoSize = true;
-            this.labelTmpIp.Location = new System.Drawing.Point(52, 77);
-            this.labelTmpIp.Name = "labelTmpIp";
-            this.labelTmpIp.Size = new System.Drawing.Size(75, 13);
-            this.labelTmpIp.TabIndex = 8;
-            this.labelTmpIp.Text = "IXDEZO TCP Port:";
-            this.labelTmpIp.Visible = false;
+            this.labelIxdezoPort.AutoSize = true;
+            this.labelIxdezoPort.Location = new System.Drawing.Point(52, 77);
+            this.labelIxdezoPort.Name = "labelIxdezoPort";
+            this.labelIxdezoPort.Size = new System.Drawing.Size(75, 13);
+            this.labelIxdezoPort.TabIndex = 8;
+            this.labelIxdezoPort.Text = "IXDEZO TCP Port:";
+            this.labelIxdezoPort.Visible = false;
             //
             // comboBoxHostIP
             //
