@@ -628,11 +628,9 @@ namespace MelraLor
                     this.IsCbzFileMode = true;
                     this.cbzFile = new CbzFile(fileName);
                     string version = this.cbzFile.GetFirmwareVersion();
-                    this.cbzVersion = int.Parse(version.TrimStart(new char[] { }).Substring(0, 1));
+                    this.cbzVersion = int.Parse(version.TrimStart().Substring(0, 1));
                     this.setBLLimit();
-                    const bool visible = true;
-                    Color foreColor = SystemColors.ControlText;
-                    this.UpdateGuiFileInformationLabel(visible, foreColor, "Version: " + version + "\nSize: " + this.fileInfo.Length + " bytes");
+                    this.UpdateGuiFileInformationLabel(true, SystemColors.ControlText, "Version: " + version + "\nSize: " + this.fileInfo.Length + " bytes");
                     this.advancedFileModeToolStripMenuItem.Enabled = true;
                     this.buttonLoad.Enabled = true;
                     this.buttonLoad.Focus();
@@ -641,9 +639,7 @@ namespace MelraLor
                 {
                     this.setBLLimit();
                     this.IsCbzFileMode = false;
-                    const bool visible = true;
-                    Color foreColor = Color.Red;
-                    this.UpdateGuiFileInformationLabel(visible, foreColor, "Rescue mode:  " + this.fileInfo.Name + "\nSize: " + this.fileInfo.Length + " bytes");
+                    this.UpdateGuiFileInformationLabel(true, Color.Red, "Rescue mode:  " + this.fileInfo.Name + "\nSize: " + this.fileInfo.Length + " bytes");
                     this.buttonLoad.Enabled = true;
                     this.advancedFileModeToolStripMenuItem.Enabled = false;
                     if (this.AdvancedFileMode)
@@ -782,13 +778,13 @@ namespace MelraLor
                     fileName = info.Name + "\0";
                     break;
                 case FirmwareLoadStates.Boot:
-                    fileName = this.cbzFile.FirmwareFileNames["bootloader:"] + "\0";
+                    fileName = this.cbzFile.FirmwareFileNames[CbzFile.CBZ_BOOTLOADER_TAG] + "\0";
                     break;
                 case FirmwareLoadStates.FileSystem:
-                    fileName = this.cbzFile.FirmwareFileNames["filesystem_bin:"] + "\0";
+                    fileName = this.cbzFile.FirmwareFileNames[CbzFile.CBZ_FILESYSTEM_BIN_TAG] + "\0";
                     break;
                 case FirmwareLoadStates.Application:
-                    fileName = this.cbzFile.FirmwareFileNames["application_bin:"] + "\0";
+                    fileName = this.cbzFile.FirmwareFileNames[CbzFile.CBZ_APPLICATION_BIN_TAG] + "\0";
                     break;
             }
 
@@ -953,15 +949,16 @@ namespace MelraLor
 
         private static void AdjustComboBoxDropDownListWidth(object sender, EventArgs e)
         {
-            int width = ((ComboBox)sender).DropDownWidth;
-            using (Graphics g = ((ComboBox)sender).CreateGraphics())
+            ComboBox comboBox = (ComboBox)sender;
+            int width = comboBox.DropDownWidth;
+            using (Graphics g = comboBox.CreateGraphics())
             {
-                Font font = ((ComboBox)sender).Font;
-                int vertScrollBarWidth = (((ComboBox)sender).Items.Count > ((ComboBox)sender).MaxDropDownItems) ? SystemInformation.VerticalScrollBarWidth : 0;
+                Font font = comboBox.Font;
+                int vertScrollBarWidth = (comboBox.Items.Count > comboBox.MaxDropDownItems) ? SystemInformation.VerticalScrollBarWidth : 0;
 
-                for (int i = 0; i < ((ComboBox)sender).Items.Count; i++)
+                for (int i = 0; i < comboBox.Items.Count; i++)
                 {
-                    string s = ((ComboBox)sender).Items[i] as string;
+                    string s = comboBox.Items[i] as string;
                     SizeF newWidth = g.MeasureString(s, font);
                     int newWidthWithScroll = (int)newWidth.Width + vertScrollBarWidth;
 
@@ -972,7 +969,7 @@ namespace MelraLor
                 }
             }
 
-            ((ComboBox)sender).DropDownWidth = width;
+            comboBox.DropDownWidth = width;
         }
 
         private void MainWindow_Load(object sender, EventArgs e)
@@ -1032,7 +1029,7 @@ namespace MelraLor
             this.groupBoxSerialSettings.Height -= this.textBoxIxdezoPort.Height + this.textBoxATPasswd.Height + 12;
             this.groupBoxSerialSettings.Top -= this.checkedListBoxFiles.Height - this.comboBoxFileName.Height;
             this.groupBoxFileSelect.Height -= this.checkedListBoxFiles.Height - this.comboBoxFileName.Height;
-            this.labelFileInformation.Top -= this.checkedListBoxFiles.Height - this.comboBoxFileName.Height; ;
+            this.labelFileInformation.Top -= this.checkedListBoxFiles.Height - this.comboBoxFileName.Height;
             this.textBoxIxdezoPort.Visible = false;
             labelIxdezoPort.Visible = false;
             this.textBoxATPasswd.Visible = false;
@@ -1237,8 +1234,8 @@ namespace MelraLor
             if (this.cbzFile != null)
             {
                 this.IgnoreBootloader = true;
-                this.IgnoreFileSystem = this.cbzFile.FirmwareFileNames["filesystem_bin:"] == string.Empty ? true : false;
-                this.IgnoreApplication = this.cbzFile.FirmwareFileNames["application_bin:"] == string.Empty ? true : false;
+                this.IgnoreFileSystem = this.cbzFile.FirmwareFileNames[CbzFile.CBZ_FILESYSTEM_BIN_TAG] == string.Empty;
+                this.IgnoreApplication = this.cbzFile.FirmwareFileNames[CbzFile.CBZ_APPLICATION_BIN_TAG] == string.Empty;
             }
 
             try
@@ -1264,9 +1261,9 @@ namespace MelraLor
                     foreach (object item in this.checkedListBoxFiles.CheckedItems)
                     {
                         // Look for boot, file or app name in items
-                        if ((bootString != string.Empty) && (item.ToString().IndexOf(bootString) != -1)) this.IgnoreBootloader = false;
-                        if ((firmString != string.Empty) && (item.ToString().IndexOf(firmString) != -1)) this.IgnoreFileSystem = false;
-                        if ((appString != string.Empty) && (item.ToString().IndexOf(appString) != -1)) this.IgnoreApplication = false;
+                        if ((bootString != string.Empty) && (item.ToString().IndexOf(bootString) != NOT_FOUND)) this.IgnoreBootloader = false;
+                        if ((firmString != string.Empty) && (item.ToString().IndexOf(firmString) != NOT_FOUND)) this.IgnoreFileSystem = false;
+                        if ((appString != string.Empty) && (item.ToString().IndexOf(appString) != NOT_FOUND)) this.IgnoreApplication = false;
                     }
                 }
 
